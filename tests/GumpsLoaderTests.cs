@@ -87,11 +87,14 @@ public class GumpsLoaderTests
     }
 
     [Fact]
-    public void ButtonsThatCannotHoldTheirLabelThrow()
+    public void GumpsThatCannotHoldTheirLabelThrow()
     {
         ClientLocale.Select("tr");
         Assert.Equal("Unexpected login button dimensions.", Assert.Throws<InvalidDataException>(() => Loader().GetGump(5513)).Message);
         Assert.Equal("Translated button label does not fit.", Assert.Throws<InvalidDataException>(() => Loader(20).GetGump(2006)).Message);
+        // Titles and shop labels too wide to shrink to 75% throw too, rather than wrap into the next rows.
+        Assert.Equal("Translated label does not fit.", Assert.Throws<InvalidDataException>(() => Loader(25).GetGump(2090)).Message);
+        Assert.Equal("Translated label does not fit.", Assert.Throws<InvalidDataException>(() => Loader(25).GetGump(2160)).Message);
     }
 
     [Fact]

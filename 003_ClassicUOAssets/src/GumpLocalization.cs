@@ -209,6 +209,7 @@ internal sealed class GumpLocalization
             for (var i = 0; i < lines.Length; i++)
             {
                 var mask = Fit(lines[i], w, slot);
+                if (mask.W > w || mask.H > slot) throw new InvalidDataException("Translated label does not fit.");
                 Paint(pixels, w, mask, lines.Length == 1 ? (w - mask.W) >> 1 : 0, i * slot + ((slot - mask.H) >> 1), textInk);
             }
         }
@@ -258,6 +259,7 @@ internal sealed class GumpLocalization
                 // Hint entries are literal text. Other keys name entries in the shop section.
                 var text = hint ? key : labels.GetProperty(key).GetString();
                 var m = Fit(text, lw, lh);
+                if (m.W > lw || m.H > lh) throw new InvalidDataException("Translated label does not fit.");
                 Paint(pixels, w, m, center ? lx + ((lw - m.W) >> 1) : lx + 1, ly + ((lh - m.H) >> 1), hint ? Ink(0, 0, 8) : textInk);
             }
             if (paperBuy)
