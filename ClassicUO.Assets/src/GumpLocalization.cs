@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -12,12 +13,12 @@ internal sealed class GumpLocalization
     private sealed class Mask
     {
         public int W, H;
-        public byte[] P;
+        public byte[] Pixels;
     }
 
     private readonly string _fontPath;
     private byte[] _font;
-    private readonly System.Collections.Generic.Dictionary<string, Mask> _labels = new();
+    private readonly Dictionary<string, Mask> _labels = new();
 
     internal GumpLocalization(string fontPath) => _fontPath = fontPath;
 
@@ -46,7 +47,7 @@ internal sealed class GumpLocalization
         // into a mask.
         if (_labels.TryGetValue(text, out var cached)) return cached;
         _font ??= File.ReadAllBytes(_fontPath);
-        var glyphs = new System.Collections.Generic.List<(int O, int X, int Y, int W, int H)>();
+        var glyphs = new List<(int Offset, int Left, int Top, int Width, int Height)>();
         var x = 0;
         var minimum = int.MaxValue;
         var maximum = int.MinValue;
@@ -78,12 +79,12 @@ internal sealed class GumpLocalization
         // throws below.
         var mask = new Mask { W = x - 1, H = maximum - minimum };
         if (mask.W <= 0 || mask.W > 512 || mask.H <= 0 || mask.H > 64) throw new InvalidDataException("Invalid UI label size.");
-        mask.P = new byte[mask.W * mask.H];
+        mask.Pixels = new byte[mask.W * mask.H];
         foreach (var (offset, left, bitmapTop, width, height) in glyphs)
             for (var row = 0; row < height; row++)
                 for (var column = 0; column < width; column++)
                     if ((_font[offset + (row * ((width + 7) >> 3)) + (column >> 3)] & (0x80 >> (column & 7))) != 0)
-                        mask.P[(bitmapTop - minimum + row) * mask.W + left + column] = 1;
+                        mask.Pixels[(bitmapTop - minimum + row) * mask.W + left + column] = 1;
         _labels[text] = mask;
         return mask;
     }
@@ -96,7 +97,7 @@ internal sealed class GumpLocalization
         // full-size label is returned, so the caller's size check decides.
         if (fit == 1 || fit < .75) return source;
         var mask = new Mask { W = (int)(source.W * fit), H = (int)(source.H * fit) };
-        mask.P = new byte[mask.W * mask.H];
+        mask.Pixels = new byte[mask.W * mask.H];
         for (var y = 0; y < mask.H; y++)
             for (var x = 0; x < mask.W; x++)
             {
@@ -110,9 +111,9 @@ internal sealed class GumpLocalization
                 double ink = 0;
                 for (var j = (int)top; j < bottom; j++)
                     for (var i = (int)left; i < right; i++)
-                        if (source.P[j * source.W + i] != 0)
+                        if (source.Pixels[j * source.W + i] != 0)
                             ink += Math.Max(0, Math.Min(right, i + 1) - Math.Max(left, i)) * Math.Max(0, Math.Min(bottom, j + 1) - Math.Max(top, j));
-                if (ink >= (right - left) * (bottom - top) * .32) mask.P[y * mask.W + x] = 1;
+                if (ink >= (right - left) * (bottom - top) * .32) mask.Pixels[y * mask.W + x] = 1;
             }
         return mask;
     }
@@ -121,7 +122,7 @@ internal sealed class GumpLocalization
     {
         for (var row = 0; row < mask.H; row++)
             for (var column = 0; column < mask.W; column++)
-                if (mask.P[row * mask.W + column] != 0 && (y + row) * stride + x + column >= 0 && (y + row) * stride + x + column < pixels.Length) pixels[(y + row) * stride + x + column] = ink;
+                if (mask.Pixels[row * mask.W + column] != 0 && (y + row) * stride + x + column >= 0 && (y + row) * stride + x + column < pixels.Length) pixels[(y + row) * stride + x + column] = ink;
     }
 
     internal GumpInfo Apply(uint id, GumpInfo original, GumpsLoader loader)
@@ -152,7 +153,7 @@ internal sealed class GumpLocalization
                         var shift = index == 2 ? 12 : index == 1 ? -5 : 0;
                         for (var y = 9; y < 23; y++)
                             for (var x = 4; x < w - 4; x++)
-                                if (pixels![y * w + x] != 0)
+                                if (pixels[y * w + x] != 0)
                                     pixels[y * w + x] = Ink((int)(120 + (h - y) * .7 + shift), 24, 26);
                     }
                     else
@@ -171,7 +172,7 @@ internal sealed class GumpLocalization
                                 ? Ink((int)(94 + depth * 34 + shift), (int)(19 + depth * 10), (int)(27 + depth * 12))
                                 : Ink((int)(17 + depth * 10), (int)(49 + depth * 16 + shift), (int)(80 + depth * 25 + shift));
                             for (var x = inset; x < w - inset; x++)
-                                if (pixels![y * w + x] != 0) pixels[y * w + x] = fill;
+                                if (pixels[y * w + x] != 0) pixels[y * w + x] = fill;
                         }
                     }
                     var target = quit ? w - 8 : w - 16;
@@ -182,8 +183,8 @@ internal sealed class GumpLocalization
                     // and right, under the face.
                     var px = (w - label.W - 1) >> 1;
                     var py = (h - label.H - 1) >> 1;
-                    Paint(pixels!, w, label, px + 1, py + 1, Ink(8, 16, 25));
-                    Paint(pixels!, w, label, px, py, index == 2 ? Ink(255, 249, 213) : Ink(239, 239, 222));
+                    Paint(pixels, w, label, px + 1, py + 1, Ink(8, 16, 25));
+                    Paint(pixels, w, label, px, py, index == 2 ? Ink(255, 249, 213) : Ink(239, 239, 222));
                 }
                 index++;
             }
@@ -248,8 +249,8 @@ internal sealed class GumpLocalization
                         : Math.Max(Band(y, 54, 71), Math.Max(Band(y, 150, 169), Band(y, 185, 220))),
                         Math.Max(Clamp((31 - x) / 7.0), Math.Max(Clamp((x - 233) / 16.0), Clamp((y - (h - 12)) / 9.0))));
                     // Blends one 5-bit channel, rounding halves up.
-                    static int A(int shift, ushort a, ushort b, double alpha) => (int)Math.Floor((a >> shift & 31) * (1 - alpha) + (b >> shift & 31) * alpha + .5);
-                    pixels[pi] = HuesHelper.Color16To32((ushort)((A(10, source, target, alpha) << 10) | (A(5, source, target, alpha) << 5) | A(0, source, target, alpha))) | 0xFF000000;
+                    static int Blend(int shift, ushort a, ushort b, double alpha) => (int)Math.Floor((a >> shift & 31) * (1 - alpha) + (b >> shift & 31) * alpha + .5);
+                    pixels[pi] = HuesHelper.Color16To32((ushort)((Blend(10, source, target, alpha) << 10) | (Blend(5, source, target, alpha) << 5) | Blend(0, source, target, alpha))) | 0xFF000000;
                 }
             }
 
